@@ -1,0 +1,10 @@
+namespace Plugin.App.Enums
+{
+    public enum PointStatus
+    {
+        Stopped,
+        Boosted,
+        Normal,
+        Unconfigured
+    }
+}
