@@ -27,7 +27,7 @@ namespace Plugin.App.Services
         /// - int: время в минутах, на которое точка приостановлена или находится в режиме ускорения;
         /// - float: коэффициент ускорения (если точка в режиме ускорения).
         /// </returns>
-        public (PointStatus status, int time, float boostRatio) GetStatus()
+        public (PointStatus status, int minutes, float ratio) GetStatus()
         {
             try
             {

@@ -37,7 +37,7 @@ namespace Plugin.App.Workers
                 return;
             }
             
-            if (PluginContext.Container.Resolve<IOrderService>().TrySendOrders(latestOrders))
+            if (Sdk.Wpf.PluginContext.Container.Resolve<IOrderService>().TrySendOrders(latestOrders))
             {
                 _revision = GetLatestRevision(latestOrders);
                 Logger.Information("Last revision updated to: {Revision}", _revision);

@@ -14,7 +14,7 @@ using System.Windows.Threading;
 using Serilog;
 using DynamicData.Binding;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Plugin.App.Enums;
 using Plugin.App.Interfaces;
 using Plugin.Sdk.Services;
@@ -25,7 +25,7 @@ using Resto.Front.Api.UI;
 
 namespace Plugin.App.Wpf.ViewModels
 {
-    public class EvoKitchenConfiguratorViewModel : ReactiveObject, IRoutableViewModel
+    public partial class EvoKitchenConfiguratorViewModel : ReactiveObject, IRoutableViewModel
     {
         private readonly CompositeDisposable _disposables;
         private readonly IOperationService _operationService;
@@ -35,17 +35,17 @@ namespace Plugin.App.Wpf.ViewModels
         private readonly IDialogService _dialogService;
         private EvoKitchenConfig _config;
 
-        [Reactive] public string Server { get; set; }
-        [Reactive] public int StopHours { get; set; }
-        [Reactive] public bool IsStopped { get; set; }
-        [Reactive] public int BoostHours { get; set; }
-        [Reactive] public float BoostRatio { get; set; }
-        [Reactive] public bool IsBoosted { get; set; }
-        [Reactive] public bool IsConfigurated { get; set; }
-        [Reactive] public string StopTime { get; set; }
-        [Reactive] public string BoostTime { get; set; }
-        [Reactive] public bool IsWaiting { get; set; }
-        [Reactive] public bool IsUpdatingFromServer { get; set; }
+        [Reactive] public partial string Server { get; set; }
+        [Reactive] public partial int StopHours { get; set; }
+        [Reactive] public partial bool IsStopped { get; set; }
+        [Reactive] public partial int BoostHours { get; set; }
+        [Reactive] public partial float BoostRatio { get; set; }
+        [Reactive] public partial bool IsBoosted { get; set; }
+        [Reactive] public partial bool IsConfigurated { get; set; }
+        [Reactive] public partial string StopTime { get; set; }
+        [Reactive] public partial string BoostTime { get; set; }
+        [Reactive] public partial bool IsWaiting { get; set; }
+        [Reactive] public partial bool IsUpdatingFromServer { get; set; }
 
         public IObservable<bool> CanSaveConfigObservable { get; }
 
@@ -138,7 +138,7 @@ namespace Plugin.App.Wpf.ViewModels
                 };
                 try
                 {
-                    var response = PluginContext.Container
+                    var response = Sdk.Wpf.PluginContext.Container
                         .Resolve<IControlClient>(new NamedParameter("evoKitchenConfig",
                         evoKitchenConfig)).GetStatus();
 

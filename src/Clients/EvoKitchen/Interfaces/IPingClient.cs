@@ -1,0 +1,9 @@
+using RestSharp;
+
+namespace Clients.EvoKitchen.Interfaces
+{
+    public interface IPingClient
+    {
+        IRestResponse SendPing();
+    }
+}

@@ -1,0 +1,10 @@
+using Clients.EvoKitchen.Models;
+using RestSharp;
+
+namespace Clients.EvoKitchen.Interfaces
+{
+    public interface ISettingsClient
+    {
+        IRestResponse<Settings> GetSettings();
+    }
+}

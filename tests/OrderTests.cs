@@ -1,0 +1,49 @@
+using System.Linq;
+using Autofac;
+using Plugin.App.Workers;
+using Xunit;
+
+namespace Tests
+{
+    public class OrderTests
+    {
+        private static void RunOrderSendWorker() => Plugin.Sdk.Wpf.PluginContext.Container.Resolve<OrderSendWorker>().Elapsed();
+
+        [Fact]
+        public void SendsEachNewOrderOnce()
+        {
+            using (var host = new PluginHost())
+            {
+                host.Front.AddOrder("Borscht");
+                host.Start();
+                var order = host.Front.AddOrder("Borscht", "Pelmeni");
+
+                RunOrderSendWorker();
+                RunOrderSendWorker();
+
+                var sent = Assert.Single(host.Server.Orders);
+                Assert.Equal((order.Id, order.Number, order.Revision), (sent.Id, sent.Number, sent.Revision));
+                Assert.Equal(new[] { "Borscht", "Pelmeni" }, sent.Items.Select(i => i.Name));
+                Assert.Equal(order.Items.Select(i => i.Product.Id), sent.Items.Select(i => i.ProductId));
+            }
+        }
+
+        [Fact]
+        public void WarnsTheCashierAndKeepsTheRevisionWhileTheServerIsUnreachable()
+        {
+            using (var host = new PluginHost(serverUp: false).Start())
+            {
+                var order = host.Front.AddOrder("Golubtsy");
+
+                RunOrderSendWorker();
+
+                Assert.Equal("Не удалось отправить данные на Kitchen Performance Table, проверьте подключение к интернету.", Assert.Single(host.Front.Warnings));
+
+                host.Server.Start();
+                RunOrderSendWorker();
+
+                Assert.Equal(order.Id, Assert.Single(host.Server.Orders).Id);
+            }
+        }
+    }
+}
