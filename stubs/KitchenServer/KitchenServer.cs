@@ -76,7 +76,7 @@ namespace Braleria.KitchenServer
             var body = JsonConvert.DeserializeObject<Body>(new StreamReader(request.InputStream).ReadToEnd()) ?? new Body();
             var status = HttpStatusCode.NoContent;
             object answer = null;
-            string held;
+            string held, received = "";
             lock (_lock)
             {
                 var now = DateTime.UtcNow;
@@ -115,12 +115,15 @@ namespace Braleria.KitchenServer
                             break;
                         case "POST api/items":
                             Items = body.Items;
+                            received = string.Join(", ", Items.Select(i => $"{i.Name} in {i.CategoryId}"));
                             break;
                         case "POST api/categories":
                             Categories = body.Categories;
+                            received = string.Join(", ", Categories.Select(c => $"{c.Name} {c.Id}"));
                             break;
                         case "POST api/orders":
                             _orders.AddRange(body.Orders);
+                            received = string.Join(", ", body.Orders.Select(o => $"#{o.Number} rev {o.Revision}: {string.Join(" + ", o.Items.Select(i => $"{i.Name} x{i.Amount}"))}"));
                             break;
                         default:
                             status = HttpStatusCode.NotFound;
@@ -134,7 +137,7 @@ namespace Braleria.KitchenServer
 
             if (answer != null)
                 status = HttpStatusCode.OK;
-            Console.WriteLine($"{DateTime.Now:HH:mm:ss} {route} -> {(int)status}; {held}");
+            Console.WriteLine($"{DateTime.Now:HH:mm:ss} {route} -> {(int)status}; {held}" + (received == "" ? "" : $"; received {received}"));
             context.Response.StatusCode = (int)status;
             if (answer != null)
             {
