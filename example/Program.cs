@@ -11,6 +11,7 @@ using Resto.Front.Api;
 
 public static class Program
 {
+    private const string Help = "Commands: open, close, order <product> [<product>...], config, quit";
     private static readonly Guid TerminalsGroupId = new Guid("3f2504e0-4f89-41d3-9a0c-0305e82c3301");
 
     public static void Main(string[] args)
@@ -24,7 +25,7 @@ public static class Program
         Console.WriteLine($"Terminal group {TerminalsGroupId}, server {args[0]}, configs in {configs}");
 
         var plugin = new EntryPoint();
-        Console.WriteLine("Commands: open, close, order <product> [<product>...], config, quit");
+        Console.WriteLine(Help);
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
@@ -47,7 +48,7 @@ public static class Program
                         front.PressButton("Конфигурация Braleria Kitchen");
                         break;
                     default:
-                        Console.WriteLine("Commands: open, close, order <product> [<product>...], config, quit");
+                        Console.WriteLine(Help);
                         break;
                 }
             }

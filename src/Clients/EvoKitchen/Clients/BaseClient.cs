@@ -23,9 +23,7 @@ namespace Clients.EvoKitchen.Clients
 
         protected IRestResponse<T> Execute<T>(string resource) where T : new()
         {
-            var response = new RestClient(_evoKitchenConfig.Server).Execute<T>(CreateRequest(resource, Method.GET, null));
-            LogFailure(response);
-            return response;
+            return LogFailure(new RestClient(_evoKitchenConfig.Server).Execute<T>(CreateRequest(resource, Method.GET, null)));
         }
 
         private RestRequest CreateRequest(string resource, Method method, object body)
@@ -40,7 +38,7 @@ namespace Clients.EvoKitchen.Clients
             return request;
         }
 
-        private static IRestResponse LogFailure(IRestResponse response)
+        private static TResponse LogFailure<TResponse>(TResponse response) where TResponse : IRestResponse
         {
             if (!response.IsSuccessful)
             {
