@@ -1,6 +1,10 @@
 using System.Linq;
 using Autofac;
+using Clients.EvoKitchen.Models;
+using LazyCache;
+using Plugin.App.Services.Configs;
 using Plugin.App.Workers;
+using Serilog.Core;
 using Xunit;
 
 namespace Tests
@@ -43,6 +47,21 @@ namespace Tests
                 RunOrderSendWorker();
 
                 Assert.Equal(order.Id, Assert.Single(host.Server.Orders).Id);
+            }
+        }
+
+        [Fact]
+        public void WarnsTheCashierWhenTheServerRefusesTheOrders()
+        {
+            using (var host = new PluginHost())
+            {
+                new EvoKitchenConfigurationService(host.Front, new CachingService(), Logger.None).Save(new EvoKitchenConfig { Server = host.Config.Server, Token = "unknown" });
+                host.Start();
+                host.Front.AddOrder("Golubtsy");
+
+                RunOrderSendWorker();
+
+                Assert.Single(host.Front.Warnings);
             }
         }
     }

@@ -25,7 +25,7 @@ namespace Plugin.App.Services
             _logger       = logger;
         }
 
-        private void SendOrders(OrdersParam orders)
+        private bool SendOrders(OrdersParam orders)
         {
             try
             {
@@ -35,13 +35,14 @@ namespace Plugin.App.Services
                 if (response.StatusCode == HttpStatusCode.NoContent)
                 {
                     _logger.Information("Attempt has a successful response to sent orders");
-                    return;
+                    return true;
                 }
 
                 if (response.StatusCode == 0)
                     throw new TimeoutException("Не удалось установить соединение с сервером");
 
                 _logger.Error("Attempt to send orders has an unsuccessful response: {ErrorMessage}", response.ErrorMessage);
+                return false;
             }
             catch (TimeoutException)
             {
@@ -50,6 +51,7 @@ namespace Plugin.App.Services
             catch (Exception ex)
             {
                 _logger.Error(ex, "Error while trying to send orders: {ErrorMessage}", ex.Message);
+                return false;
             }
         }
 
@@ -79,8 +81,7 @@ namespace Plugin.App.Services
             {
                 policy.Execute(() =>
                 {
-                    SendOrders(param);
-                    success = true;
+                    success = SendOrders(param);
                 });
 
                 return success;
