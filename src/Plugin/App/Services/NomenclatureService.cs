@@ -8,7 +8,6 @@ using Clients.EvoKitchen.Models;
 using Clients.EvoKitchen.Models.Params;
 using Plugin.App.Interfaces;
 using Polly;
-using Polly.Retry;
 using Resto.Front.Api;
 using RestSharp;
 using Serilog;
@@ -60,9 +59,8 @@ namespace Plugin.App.Services
             var          items  = GetItems();
             var          timeId = Guid.NewGuid();
             var          param  = new ItemsParam(items, timeId);
-            RetryPolicy? policy = null;
 
-            policy = Policy.Handle<TimeoutException>()
+            var policy = Policy.Handle<TimeoutException>()
                            .WaitAndRetry(
                                          75,
                                          retryAttempt => TimeSpan.FromSeconds(25),
@@ -119,9 +117,8 @@ namespace Plugin.App.Services
             var          categories = GetCategories();
             var          timeId     = Guid.NewGuid();
             var          param      = new CategoriesParam(categories, timeId);
-            RetryPolicy? policy     = null;
 
-            policy = Policy.Handle<TimeoutException>()
+            var policy = Policy.Handle<TimeoutException>()
                            .Or<WebSocketException>()
                            .WaitAndRetry(
                                          75,

@@ -54,13 +54,13 @@ namespace Plugin.App.Workers
             try
             {
                 var lastOrders = new List<IOrder>();
-                lastOrders.AddRange(_operationService.GetOrders().Where(x => x.Revision > _revision).ToList());
+                lastOrders.AddRange(_operationService.GetOrders().Where(x => x.Revision > _revision));
 
                 if (lastOrders.Count < 1)
                 {
                     return null;
                 }
-                Logger.Information("Get list to send {Count} order versions", lastOrders.Count());
+                Logger.Information("Get list to send {Count} order versions", lastOrders.Count);
                 
                 return lastOrders;
             }

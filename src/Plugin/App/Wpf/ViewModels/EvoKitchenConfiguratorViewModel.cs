@@ -160,7 +160,7 @@ namespace Plugin.App.Wpf.ViewModels
                         });
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     Dispatcher.Invoke(() =>
                     {
